@@ -11,12 +11,13 @@ string line;
 while (!Engine.quitting && (line = Console.ReadLine()) != null)
 {
 	var w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-	float Number(int i) => float.Parse(w[i], CultureInfo.InvariantCulture);
+	var n = w.Skip(1).Select(a => float.TryParse(a, CultureInfo.InvariantCulture, out var f) ? f : float.NaN).ToArray();
+	bool Numbers(int count) => n.Length == count && !n.Any(float.IsNaN);
 	switch (w.Length == 0 ? "" : w[0])
 	{
 		case "": break;
-		case "wait" when w.Length == 2: scene.Wait(Number(1)); break;
-		case "touch" when w.Length == 3: Engine.Touch(Number(1), Number(2)); break;
+		case "wait" when Numbers(1): scene.Wait(n[0]); break;
+		case "touch" when Numbers(2): Engine.Touch(n[0], n[1]); break;
 		case "click" when w.Length == 2: Console.WriteLine(scene.Click(w[1])); break;
 		case "back": Engine.Back(); break;
 		case "pause": Engine.Pause(true); break;

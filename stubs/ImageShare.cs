@@ -5,5 +5,5 @@ using System.IO;
 public static class ImageShare
 {
 	public static void Share(string imagePath, string text, string subject) =>
-		Console.WriteLine("[share] " + subject + ": " + text + " | image " + imagePath + (File.Exists(imagePath) ? "" : " (missing)"));
+		Console.WriteLine("[share] " + subject + ": " + text + " | image " + imagePath + (File.Exists(imagePath) ? " (there)" : " (missing)"));
 }

@@ -179,8 +179,7 @@ public class JobTests : GameTest
 		scene.Click("share");
 		string image = Path.Combine(Directory.GetCurrentDirectory(), "myImage.png");
 		Assert.Contains("[share] Ninja Ninja Ninja: NINJA! I got 0 in Ninja Ninja Ninja. Beat that! "
-			+ "http://market.android.com/details?id=com.alsatix.ninja | image " + image + "\n", output.ToString());
-		Assert.True(File.Exists(image));
+			+ "http://market.android.com/details?id=com.alsatix.ninja | image " + image + " (there)", output.ToString());
 	}
 
 	[Fact]
