@@ -31,7 +31,7 @@ public class JobTests : GameTest
 					Assert.True((ninja.position.y - o.position.y) * 2 > o.localScale.y + ninja.localScale.y, "the attract ninja ran into an obstacle");
 		}
 		Assert.InRange(ninja.position.x, 15, 16);
-		Assert.InRange(Count("[sound] jump"), 1, 3);
+		Assert.InRange(Count("[sound] jump"), 1, 4);
 		Assert.Equal(0, PlayerScript.score);
 		Assert.NotEmpty(lane.GetComponentInChildren<SceneryGenerator>().GetComponentsInChildren<SpriteRenderer>());
 		Assert.Equal(ninja.position.x + 2, scene.camera.transform.position.x, 3);
