@@ -40,8 +40,6 @@ public abstract class GameTest
 
 	protected static List<LaneConfigScript> Lanes() => Engine.Live<LaneConfigScript>().Where(l => !l.player.attractMode).ToList();
 
-	protected static float Middle(LaneConfigScript lane) => (lane.touchStartY + lane.touchEndY) / 2;
-
 	protected static void StartGame(Scene scene)
 	{
 		scene.Click("play");
@@ -57,7 +55,7 @@ public abstract class GameTest
 			Assert.True(frame < 30 * 60, "the condition did not come within a minute");
 			foreach (var lane in Lanes())
 				if (jump && lane.GetComponentInChildren<ObstacleGenerator>().GetObstacles().Any(o => o.position.x - lane.player.transform.position.x is > .7f and < .85f))
-					Engine.Touch(240, Middle(lane));
+					Engine.Touch(240, (lane.touchStartY + lane.touchEndY) / 2);
 			scene.Wait(Scene.FrameTime);
 		}
 	}
