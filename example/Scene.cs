@@ -19,6 +19,7 @@ public class Scene
 
 	public Scene(bool amazon = false, bool quickRestart = false)
 	{
+		Engine.tags.Add("Scored");
 		var cameraObject = Make("Main Camera", null, 2);
 		cameraObject.tag = "MainCamera";
 		camera = cameraObject.AddComponent<Camera>();

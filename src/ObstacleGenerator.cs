@@ -67,7 +67,7 @@ public List<Transform> GetObstacles () {
 					nextObstacle=obstaclePool[0];
 					obstaclePool.RemoveAt(0);
 					nextObstacle.gameObject.SetActive(true);
-					nextObstacle.tag=null;
+					nextObstacle.tag="Untagged";
 					currentObstacles.Add(nextObstacle);
 				}
 				else

@@ -99,6 +99,9 @@ public class JobTests : GameTest
 		Assert.Equal(lanes[0].player.transform.position.x + 2, scene.camera.transform.position.x, 3);
 		Assert.All(lanes, l => Assert.All(l.GetComponentInChildren<ObstacleGenerator>().GetObstacles(),
 			o => Assert.InRange(o.position.x - l.player.transform.position.x, -4.5f, 13)));
+		// The obstacles passed went to the pool and came back ahead: each one shown is in play.
+		Assert.All(lanes, l => Assert.Equal(l.GetComponentInChildren<ObstacleGenerator>().GetObstacles().Count,
+			l.GetComponentInChildren<ObstacleGenerator>().GetComponentsInChildren<Collider2D>().Length));
 		Assert.All(lanes, l => Assert.All(l.backgroundScenery.GetComponentsInChildren<SpriteRenderer>(),
 			s => Assert.InRange(s.transform.position.x - l.player.transform.position.x, -6, 8)));
 	}
@@ -108,7 +111,8 @@ public class JobTests : GameTest
 	{
 		var scene = new Scene();
 		StartGame(scene);
-		Play(scene, () => PlayerScript.score >= 4);
+		// Three lanes reach 24 only when obstacles back from the pool score again.
+		Play(scene, () => PlayerScript.score >= 24);
 		Assert.False(PlayerScript.die);
 		int score = PlayerScript.score;
 		Assert.Equal(Count("[sound] point"), score);
