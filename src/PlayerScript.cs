@@ -61,6 +61,7 @@ public GameManagerScript gameManager;
 		{
 			if(!dead)
 			{
+				dead=true;
 				animator.Play("ninja_death");
 			}
 		}
