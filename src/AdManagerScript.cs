@@ -462,6 +462,8 @@ public class AdManagerScript : MonoBehaviour {
 		CBManager.didFailToLoadInterstitialEvent -= failedInterstitial;
 		CBManager.didFailToLoadMoreAppsEvent -= failedMoreApps;
 		CBManager.didShowInterstitialEvent -= showingInterstitial;
+		CBManager.didCloseMoreAppsEvent -= closeMoreApps;
+		CBManager.didDismissMoreAppsEvent -= closeMoreApps;
 		
 		CBBinding.destroy();
 		initialized = false;
