@@ -100,8 +100,8 @@ public class JobTests : GameTest
 		Assert.All(lanes, l => Assert.All(l.GetComponentInChildren<ObstacleGenerator>().GetObstacles(),
 			o => Assert.InRange(o.position.x - l.player.transform.position.x, -4.5f, 13)));
 		// The obstacles passed went to the pool and came back ahead: each one shown is in play.
-		Assert.All(lanes, l => Assert.Equal(l.GetComponentInChildren<ObstacleGenerator>().GetObstacles().Count,
-			l.GetComponentInChildren<ObstacleGenerator>().GetComponentsInChildren<Collider2D>().Length));
+		Assert.All(lanes.Select(l => l.GetComponentInChildren<ObstacleGenerator>()),
+			g => Assert.Equal(g.GetObstacles().Count, g.GetComponentsInChildren<Collider2D>().Length));
 		Assert.All(lanes, l => Assert.All(l.backgroundScenery.GetComponentsInChildren<SpriteRenderer>(),
 			s => Assert.InRange(s.transform.position.x - l.player.transform.position.x, -6, 8)));
 	}
