@@ -101,17 +101,17 @@ public class AdManagerScript : MonoBehaviour {
 
 			
 			// Chance is (480 + seconds) / 960: 69% at 180 s, certain from 480 s.
-			bool victimOfVideoFeverTheFirsts = Random.Range(0,960) < 480 + (int)timeSinceAd;
+			bool tryVideo = Random.Range(0,960) < 480 + (int)timeSinceAd;
 			
 			// Videos are considered only after one ad and at least 180 s since the last video.
-			if (adsShown == 0 || timeSinceAd < 180) victimOfVideoFeverTheFirsts = false;
+			if (adsShown == 0 || timeSinceAd < 180) tryVideo = false;
 
 			
 			// Chance is requestCount*12 / (64+rtp): 24/64 on the second request at first. After
 			// five ads, 36/144 on the third, and certain from the twelfth.
 			if (Random.Range(0,64 + rtp) < (requestCount * 12)) {
 				
-				if (victimOfVideoFeverTheFirsts && ShowVideo()) {
+				if (tryVideo && ShowVideo()) {
 				
 					requestCount = 0;
 					if (adsShown < 5) adsShown++;
@@ -150,14 +150,14 @@ public class AdManagerScript : MonoBehaviour {
 			if (rtp > 80) rtp = 80;
 
 			
-			bool victimOfVideoFeverTheSequel = Random.Range(0,960) < 480 + (int)timeSinceAd;
+			bool tryVideo = Random.Range(0,960) < 480 + (int)timeSinceAd;
 			
-			if (adsShown == 0 || timeSinceAd < 180) victimOfVideoFeverTheSequel = false;
+			if (adsShown == 0 || timeSinceAd < 180) tryVideo = false;
 
 		
 			if (Random.Range(0,64 + rtp) < (requestCount * 12)) {
 				
-				if (victimOfVideoFeverTheSequel && ShowVideo()) {
+				if (tryVideo && ShowVideo()) {
 				
 					requestCount = 0;
 					if (adsShown < 5) adsShown++;
