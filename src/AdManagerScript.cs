@@ -293,9 +293,7 @@ public class AdManagerScript : MonoBehaviour {
 		
 		if (!admobStarted) {
 			
-				string appID = iosBannerID;
-
-				appID = androidBannerID;
+				string appID = androidBannerID;
 
 		
 			bannerView = new BannerView(appID, AdSize.SmartBanner, AdPosition.Bottom);			
