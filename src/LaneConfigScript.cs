@@ -40,19 +40,19 @@ public float touchEndY;
 	}
 
 	IEnumerator SmoothExtendBackground (float minimumHeight) {
-		float minHeight=background.transform.localScale.y;
+		float height=background.transform.localScale.y;
 		Vector3 position=background.transform.localPosition;
 		Vector3 scale=background.transform.localScale;
 
-		while(minHeight<minimumHeight)
+		while(height<minimumHeight)
 		{
-			minHeight+=(((minimumHeight+.1f)-minHeight)*5)*Time.deltaTime;
-			if(minHeight>minimumHeight)
+			height+=(((minimumHeight+.1f)-height)*5)*Time.deltaTime;
+			if(height>minimumHeight)
 			{
-				minHeight=minimumHeight;
+				height=minimumHeight;
 			}
-			position.y=(.6f)+((minHeight-1.8f)*.5f);
-			scale.y=minHeight;
+			position.y=(.6f)+((height-1.8f)*.5f);
+			scale.y=height;
 			background.transform.localPosition=position;
 	   		background.transform.localScale=scale;
 			yield return null;
