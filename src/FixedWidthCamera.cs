@@ -37,7 +37,6 @@ public float baseOrthoScale=5;
 	}
 
 	public static float PixelPerfect (float val) {
-		int tempInt=(int)(val*pixelMult);
-		return tempInt*pixelDiv;
+		return (int)(val*pixelMult)*pixelDiv;
 	}
 }
