@@ -5,7 +5,7 @@ using GoogleMobileAds.Api;
 using UnityEngine;
 using Xunit;
 
-// One test a job of ../shared/JOBS.md, then the rules that the jobs rest on.
+// One test for each thing the game does, then the rules that these rest on.
 public class JobTests : GameTest
 {
 	class Receiver : MonoBehaviour
@@ -18,7 +18,7 @@ public class JobTests : GameTest
 	int Count(string line) => output.ToString().Split('\n').Count(l => l.Trim() == line);
 
 	[Fact]
-	public void Job01_TheTitleRunsTheAttractLane()
+	public void TheTitleRunsTheAttractLane()
 	{
 		var scene = new Scene();
 		var lane = scene.game.attractModeLane;
@@ -40,7 +40,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job02_MoreAndLessKeepTheCountFrom2To5()
+	public void MoreAndLessKeepTheCountFrom2To5()
 	{
 		var scene = new Scene();
 		PlayerScript.highScores[0] = 7;
@@ -59,7 +59,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job03_PlayCountsDownAndBuildsTheLanes()
+	public void PlayCountsDownAndBuildsTheLanes()
 	{
 		var scene = new Scene();
 		scene.Click("play");
@@ -83,7 +83,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job04_ATouchJumpsOnlyTheNinjaOfItsLane()
+	public void ATouchJumpsOnlyTheNinjaOfItsLane()
 	{
 		var scene = new Scene();
 		StartGame(scene);
@@ -107,7 +107,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job05_PassingObstaclesScores()
+	public void PassingObstaclesScores()
 	{
 		var scene = new Scene();
 		StartGame(scene);
@@ -121,7 +121,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job06_GameOverBringsBackThePanel()
+	public void GameOverBringsBackThePanel()
 	{
 		var scene = new Scene();
 		scene.Click("more");
@@ -151,7 +151,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job07_PlayAgainRebuildsTheLanes()
+	public void PlayAgainRebuildsTheLanes()
 	{
 		var scene = new Scene();
 		GameOver(scene);
@@ -163,7 +163,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job07_QuickRestartPlaysAgainByItself()
+	public void QuickRestartPlaysAgainByItself()
 	{
 		var scene = new Scene(quickRestart: true);
 		StartGame(scene);
@@ -176,7 +176,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job08_ShareSendsTheScoreAndTheStoreLink()
+	public void ShareSendsTheScoreAndTheStoreLink()
 	{
 		var scene = new Scene();
 		GameOver(scene);
@@ -187,7 +187,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job09_RateOpensTheStoreAndLikeTheFacebookPage()
+	public void RateOpensTheStoreAndLikeTheFacebookPage()
 	{
 		var scene = new Scene();
 		GameOver(scene);
@@ -202,7 +202,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job10_MoreGamesDisablesThePanelUntilItIsClosed()
+	public void MoreGamesDisablesThePanelUntilItIsClosed()
 	{
 		var scene = new Scene();
 		GameOver(scene);
@@ -220,7 +220,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job11_AVideoRewardsItsTargetOnceAndForgetsIt()
+	public void AVideoRewardsItsTargetOnceAndForgetsIt()
 	{
 		var scene = new Scene();
 		scene.Wait(.1f);
@@ -256,7 +256,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job12_BannerPauseTouchesBackAndQuit()
+	public void BannerPauseTouchesBackAndQuit()
 	{
 		var scene = new Scene();
 		scene.Wait(.1f);
@@ -300,7 +300,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job13_CamerasFitTheScreenAndTheViewport()
+	public void CamerasFitTheScreenAndTheViewport()
 	{
 		var scene = new Scene();
 		Assert.Equal(5.5f, scene.camera.orthographicSize);
@@ -311,7 +311,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void Job14_TheBestScoreAndTheCountAreShownAtTheNextStart()
+	public void TheBestScoreAndTheCountAreShownAtTheNextStart()
 	{
 		var scene = new Scene();
 		scene.Click("less");
