@@ -177,6 +177,9 @@ public class Scene
 		return name + " tapped";
 	}
 
+	public static string State(PlayerScript ninja) =>
+		new[] { "ninja_run", "ninja_jump", "ninja_death" }.FirstOrDefault(ninja.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName) ?? "standing";
+
 	public string Show()
 	{
 		var s = new StringBuilder();
@@ -196,10 +199,9 @@ public class Scene
 		{
 			var ninja = lane.player;
 			float x = ninja.transform.position.x;
-			var state = new[] { "ninja_run", "ninja_jump", "ninja_death" }.FirstOrDefault(ninja.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName) ?? "standing";
 			var next = lane.GetComponentInChildren<ObstacleGenerator>().GetObstacles().Select(o => o.position.x).Where(o => o > x).DefaultIfEmpty(float.NaN).Min();
 			s.AppendLine((ninja.attractMode ? "attract lane" : "lane " + ninja.playerNo) + ": band " + lane.touchStartY.ToString("0") + ".." + lane.touchEndY.ToString("0")
-				+ " px, ninja x " + x.ToString("0.00") + ", " + state + (ninja.thisOneDied ? ", died" : "") + (float.IsNaN(next) ? "" : ", next obstacle x " + next.ToString("0.00")));
+				+ " px, ninja x " + x.ToString("0.00") + ", " + State(ninja) + (ninja.thisOneDied ? ", died" : "") + (float.IsNaN(next) ? "" : ", next obstacle x " + next.ToString("0.00")));
 		}
 		s.AppendLine("camera x " + camera.transform.position.x.ToString("0.00") + ", size " + camera.orthographicSize
 			+ "; banner: " + BannerView.state + "; Chartboost: " + (CBBinding.visible ?? "nothing shown"));

@@ -35,9 +35,6 @@ public abstract class GameTest
 			field.SetValue(null, value is Array a ? a.Clone() : value is IEnumerable and not string ? Activator.CreateInstance(value.GetType()) : value);
 	}
 
-	protected static string State(PlayerScript player) =>
-		new[] { "ninja_run", "ninja_jump", "ninja_death" }.FirstOrDefault(player.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName);
-
 	protected static List<LaneConfigScript> Lanes() => Engine.Live<LaneConfigScript>().Where(l => !l.player.attractMode).ToList();
 
 	protected static void StartGame(Scene scene)

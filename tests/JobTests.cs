@@ -74,7 +74,7 @@ public class JobTests : GameTest
 		Assert.Equal(1, Count("[sound] whoosh") * Count("[sound] ninja!"));
 		var lanes = Lanes();
 		Assert.Equal(new[] { 0, 1, 2 }, lanes.Select(l => l.player.playerNo));
-		Assert.All(lanes, l => Assert.Equal("ninja_run", State(l.player)));
+		Assert.All(lanes, l => Assert.Equal("ninja_run", Scene.State(l.player)));
 		Assert.Equal(scene.game.backgroundColors[1], lanes[1].background.color);
 		Assert.Equal(0, lanes[0].touchStartY);
 		Assert.Equal(lanes[0].touchEndY, lanes[1].touchStartY, 2);
@@ -90,10 +90,10 @@ public class JobTests : GameTest
 		var lanes = Lanes();
 		Engine.Touch(240, lanes[1].touchEndY);
 		scene.Wait(Scene.FrameTime);
-		Assert.Equal(new[] { "ninja_run", "ninja_jump", "ninja_run" }, lanes.Select(l => State(l.player)));
+		Assert.Equal(new[] { "ninja_run", "ninja_jump", "ninja_run" }, lanes.Select(l => Scene.State(l.player)));
 		Assert.Equal(1, Count("[sound] jump"));
 		scene.Wait(1);
-		Assert.Equal("ninja_run", State(lanes[1].player));
+		Assert.Equal("ninja_run", Scene.State(lanes[1].player));
 		Assert.Equal(1, Count("[sound] land"));
 		Play(scene, () => lanes[0].player.transform.position.x > 30);
 		Assert.Equal(lanes[0].player.transform.position.x + 2, scene.camera.transform.position.x, 3);
@@ -159,7 +159,7 @@ public class JobTests : GameTest
 		StartGame(scene);
 		Assert.False(PlayerScript.die);
 		Assert.Equal(2, Lanes().Count);
-		Assert.All(Lanes(), l => Assert.Equal("ninja_run", State(l.player)));
+		Assert.All(Lanes(), l => Assert.Equal("ninja_run", Scene.State(l.player)));
 	}
 
 	[Fact]
